@@ -2,12 +2,12 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
-using Android.Media;
 using Android.OS;
 using Android.Widget;
 using static CustomControls.AldevanLib.AldevanBitmap;
 using static CustomControls.AldevanLib.AldevanLayout;
 using static CustomControls.AldevanLib.AldevanFile;
+using VelnoTor;
 namespace CustomControls.AldevanActivity
 {
     [Activity(Label = "AldevanImageCropActivity")]
@@ -27,12 +27,12 @@ namespace CustomControls.AldevanActivity
             base.OnCreate(savedInstanceState);
             // Has to be called before SetContentView, or Android throws.
             RequestWindowFeature(Android.Views.WindowFeatures.NoTitle);
-            SetContentView(Resource.Layout.nica_activity_cropper);
+            SetContentView(Resource.Layout.aldevan_image_crop_activity);
 
-            Crop_NICF = FragmentManager.FindFragmentById<AldevanFragments.AldevanImageCropFragment>(Resource.Id.crop_fragment);
+            Crop_NICF = FragmentManager.FindFragmentById<AldevanFragments.AldevanImageCropFragment>(Resource.Id.NICA_Crop_NICF);
             Crop_NICF.CropDone += Crop_NICPF_CropDone;
 
-            Loading_PB = FindViewById<ProgressBar>(Resource.Id.loading_pb);
+            Loading_PB = FindViewById<ProgressBar>(Resource.Id.NICA_Loading_PB);
 
             LoadFromIntent();
         }

@@ -9,6 +9,7 @@ using Android.Views;
 using CustomControls.AldevanFragments;
 using CustomControls.AldevanLib;
 using Android.Widget;
+using VelnoTor;
 
 namespace CustomControls.AldevanActivity
 {
@@ -25,12 +26,12 @@ namespace CustomControls.AldevanActivity
         {
             base.OnCreate(savedInstanceState);
             RequestWindowFeature(WindowFeatures.NoTitle);
-            SetContentView(Resource.Layout.AldevanImageCropPrecisionLayout);
+            SetContentView(Resource.Layout.aldevan_image_crop_precision_activity);
 
-            Crop_NICPF = (AldevanImageCropPrecisionFragment)FragmentManager.FindFragmentById(Resource.Id.Fragment_AldevanImageCropPrecisionLayout);
+            Crop_NICPF = (AldevanImageCropPrecisionFragment)FragmentManager.FindFragmentById(Resource.Id.NICPA_Crop_NICPF);
             Crop_NICPF.CropDone += Crop_NICPF_CropDone;
 
-            Loading_PB = (ProgressBar)FindViewById(Resource.Id.Loading_AldevanImageCropPrecisionLayout);
+            Loading_PB = (ProgressBar)FindViewById(Resource.Id.NICPA_Loading_PB);
 
             LoadFromIntent();
         }

@@ -6,7 +6,7 @@ using Android.Runtime;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using CustomControls.AldevanLib.AldevanInterface;
+using static CustomControls.AldevanLib.AldevanInterface;
 using Android.Graphics;
 
 namespace CustomControls.AldevanDialogs

@@ -6,6 +6,7 @@ using Android.Widget;
 using CustomControls.AldevanLib;
 using System;
 using System.Linq;
+using VelnoTor;
 
 namespace CustomControls.AldevanFragments
 {
@@ -59,28 +60,28 @@ namespace CustomControls.AldevanFragments
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             // Inflate the layout for this fragment
-            return inflater.Inflate(Resource.Layout.fragment_image_crop, container, false);
+            return inflater.Inflate(Resource.Layout.aldevan_image_crop_fragment, container, false);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
 
-            CropContainer_RL = view.FindViewById<RelativeLayout>(Resource.Id.cropContainer_RL);
-            Display_IV = view.FindViewById<ImageView>(Resource.Id.display_IV);
-            Status_TV = view.FindViewById<TextView>(Resource.Id.status_TV);
+            CropContainer_RL = view.FindViewById<RelativeLayout>(Resource.Id.NICF_CropContainer_RL);
+            Display_IV = view.FindViewById<ImageView>(Resource.Id.NICF_Diaplay_IV);
+            Status_TV = view.FindViewById<TextView>(Resource.Id.NICF_Status_TV);
 
-            Crop_IV = view.FindViewById<ImageView>(Resource.Id.crop_IV);
+            Crop_IV = view.FindViewById<ImageView>(Resource.Id.NICF_Crop_IV);
             Crop_IV.Click += Crop_IV_Click;
 
-            TopShade_V = view.FindViewById(Resource.Id.topShade_V);
-            TopDrag_V = view.FindViewById(Resource.Id.topDrag_V);
-            BottomShade_V = view.FindViewById(Resource.Id.bottomShade_V);
-            BottomDrag_V = view.FindViewById(Resource.Id.bottomDrag_V);
-            LeftShade_V = view.FindViewById(Resource.Id.leftShade_V);
-            LeftDrag_V = view.FindViewById(Resource.Id.leftDrag_V);
-            RightShade_V = view.FindViewById(Resource.Id.rightShade_V);
-            RightDrag_V = view.FindViewById(Resource.Id.rightDrag_V);
+            TopShade_V = view.FindViewById(Resource.Id.NICF_TopShade_V);
+            TopDrag_V = view.FindViewById(Resource.Id.NICF_TopDrag_V);
+            BottomShade_V = view.FindViewById(Resource.Id.NICF_BottomShade_V);
+            BottomDrag_V = view.FindViewById(Resource.Id.NICF_BottomDrag_V);
+            LeftShade_V = view.FindViewById(Resource.Id.NICF_LeftShade_V);
+            LeftDrag_V = view.FindViewById(Resource.Id.NICF_LeftDrag_V);
+            RightShade_V = view.FindViewById(Resource.Id.NICF_RightShade_V);
+            RightDrag_V = view.FindViewById(Resource.Id.NICF_RightDrag_V);
 
             Display_IV.ViewTreeObserver.AddOnGlobalLayoutListener(new OnGlobalLayoutListener(Display_IV, Display_IV.ViewTreeObserver, Layout_SizeReady));
             CropContainer_RL.ViewTreeObserver.AddOnGlobalLayoutListener(new OnGlobalLayoutListener(CropContainer_RL, CropContainer_RL.ViewTreeObserver, Layout_SizeReady));

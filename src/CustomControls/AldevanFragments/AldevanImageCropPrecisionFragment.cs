@@ -4,6 +4,7 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using System;
+using VelnoTor;
 
 namespace CustomControls.AldevanFragments
 {
@@ -50,45 +51,45 @@ namespace CustomControls.AldevanFragments
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            return inflater.Inflate(Resource.Layout.fragment_image_crop_precision, container, false);
+            return inflater.Inflate(Resource.Layout.aldevan_image_crop_precision_fragment, container, false);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
 
-            Left_SB = view.FindViewById<SeekBar>(Resource.Id.left_SB);
-            Top_SB = view.FindViewById<SeekBar>(Resource.Id.top_SB);
-            Right_SB = view.FindViewById<SeekBar>(Resource.Id.right_SB);
-            Bottom_SB = view.FindViewById<SeekBar>(Resource.Id.bottom_SB);
+            Left_SB = view.FindViewById<SeekBar>(Resource.Id.NICPF_Left_SB);
+            Top_SB = view.FindViewById<SeekBar>(Resource.Id.NICPF_Top_SB);
+            Right_SB = view.FindViewById<SeekBar>(Resource.Id.NICPF_Right_SB);
+            Bottom_SB = view.FindViewById<SeekBar>(Resource.Id.NICPF_Bottom_SB);
 
             Left_SB.ProgressChanged += Crop_SB_ProgressChanged;
             Top_SB.ProgressChanged += Crop_SB_ProgressChanged;
             Right_SB.ProgressChanged += Crop_SB_ProgressChanged;
             Bottom_SB.ProgressChanged += Crop_SB_ProgressChanged;
 
-            Left_ET = view.FindViewById<EditText>(Resource.Id.left_ET);
-            Top_ET = view.FindViewById<EditText>(Resource.Id.top_ET);
-            Right_ET = view.FindViewById<EditText>(Resource.Id.right_ET);
-            Bottom_ET = view.FindViewById<EditText>(Resource.Id.bottom_ET);
+            Left_ET = view.FindViewById<EditText>(Resource.Id.NICPF_Left_ET);
+            Top_ET = view.FindViewById<EditText>(Resource.Id.NICPF_Top_ET);
+            Right_ET = view.FindViewById<EditText>(Resource.Id.NICPF_Right_ET);
+            Bottom_ET = view.FindViewById<EditText>(Resource.Id.NICPF_Bottom_ET);
 
             Left_ET.FocusChange += Crop_ET_FocusChange;
             Top_ET.FocusChange += Crop_ET_FocusChange;
             Right_ET.FocusChange += Crop_ET_FocusChange;
             Bottom_ET.FocusChange += Crop_ET_FocusChange;
 
-            Update_B = view.FindViewById<Button>(Resource.Id.update_B);
-            Crop_B = view.FindViewById<Button>(Resource.Id.crop_B);
+            Update_B = view.FindViewById<Button>(Resource.Id.NICPF_Update_B);
+            Crop_B = view.FindViewById<Button>(Resource.Id.NICPF_Crop_B);
 
             Update_B.Click += Update_B_Click;
             Crop_B.Click += Crop_B_Click;
 
-            Status_TV = view.FindViewById<TextView>(Resource.Id.crop_TV);
+            Status_TV = view.FindViewById<TextView>(Resource.Id.NICPF_Status_TV);
 
-            Android.Widget.FrameLayout ZoomIV_FL = view.FindViewById<Android.Widget.FrameLayout>(Resource.Id.zoom_FL);
+            Android.Widget.FrameLayout ZoomIV_FL = view.FindViewById<Android.Widget.FrameLayout>(Resource.Id.NICPF_ZoomIV_FL);
 
             // Looks for an existing zoom fragment by tag so a new one is not added twice.
-            ZoomIV_NIZF = FragmentManager.FindFragmentByTag(TAG_AldevanImageZoomFragment) as AldevanImageZoomFragment;
+            ZoomIV_NIZF = ChildFragmentManager.FindFragmentByTag(TAG_AldevanImageZoomFragment) as AldevanImageZoomFragment;
 
             if (ZoomIV_NIZF == null)
             {
@@ -96,7 +97,7 @@ namespace CustomControls.AldevanFragments
 
                 ChildFragmentManager
                     .BeginTransaction()
-                    .Add(Resource.Id.zoom_FL, ZoomIV_NIZF, TAG_AldevanImageZoomFragment)
+                    .Add(Resource.Id.NICPF_ZoomIV_FL, ZoomIV_NIZF, TAG_AldevanImageZoomFragment)
                     .Commit();
             }
 

@@ -9,6 +9,7 @@ using Android.Widget;
 using Android.Runtime;
 using CustomControls.AldevanControls;
 using CustomControls.AldevanLib;
+using VelnoTor;
 
 namespace CustomControls.AldevanFragments
 {
@@ -271,15 +272,15 @@ namespace CustomControls.AldevanFragments
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             //use this to return your custom view for this Fragment
-            return inflater.Inflate(Resource.Layout.nica_fragment_image_zoom, container, false);
+            return inflater.Inflate(Resource.Layout.aldevan_image_zoom_fragment, container, false);
         }
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
-            Image_IV = view.FindViewById<ImageView>(Resource.Id.image_iv);
-            Horizontal_SV = view.FindViewById<HorizontalScrollView>(Resource.Id.scroll_SV);
-            Vertical_SV = view.FindViewById<ScrollView>(Resource.Id.image_parent_SV);
-            Container_RL = view.FindViewById<AldevanControls.AldevanInterceptingRelativeLayout>(Resource.Id.container_RL);
+            Image_IV = view.FindViewById<ImageView>(Resource.Id.NIZF_Image_IV);
+            Horizontal_SV = view.FindViewById<HorizontalScrollView>(Resource.Id.NIZF_Horizontal_SV);
+            Vertical_SV = view.FindViewById<ScrollView>(Resource.Id.NIZF_Vertical_SV);
+            Container_RL = view.FindViewById<AldevanControls.AldevanInterceptingRelativeLayout>(Resource.Id.NIZF_Container_RL);
 
             Container_RL.SetOnTouchListener(new ScrollHandler(this));
             SGD = new ScaleGestureDetector(Activity, new ScaleGestureListener(this));

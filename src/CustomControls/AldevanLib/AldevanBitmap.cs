@@ -12,10 +12,8 @@ namespace CustomControls.AldevanLib
     using Android.Views;
     using Android.Widget;
     using Android.Text;
-    using Android.Text.Style;
 
     using Android.Util;
-    using Android.Text.Method;
 
     /// <summary>
     /// Bitmap helpers: a dialog for scaling options and saving to PNG or JPEG by file extension.
