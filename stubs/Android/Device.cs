@@ -167,7 +167,7 @@ namespace Android.StandIn
         /// <summary>A view by its id's name, else by its text or hint: in the top dialog, else in the foreground activity.</summary>
         public View Find(string name)
         {
-            var ids = Foreground == null ? new Dictionary<string, int>() : Resources(Foreground, "Id");
+            var ids = Ids();
             return Views().FirstOrDefault(v => ids.TryGetValue(name, out int id) && v.Id == id)
                 ?? Views().FirstOrDefault(v => v is TextView t && (t.Text == name || t.Hint == name))
                 ?? throw new ArgumentException("No view '" + name + "' on the screen");
@@ -179,7 +179,7 @@ namespace Android.StandIn
         public string Screen()
         {
             var text = new StringBuilder();
-            var ids = Foreground == null ? new Dictionary<string, int>() : Resources(Foreground, "Id");
+            var ids = Ids();
             void Lines(IEnumerable<View> views)
             {
                 foreach (var view in views.Where(v => v.Shown))
@@ -305,6 +305,8 @@ namespace Android.StandIn
 
         internal static string LayoutPath(Activity activity, int layout) =>
             Path.Combine(Path.GetDirectoryName(activity.GetType().Assembly.Location), "Resources", "layout", Resources(activity, "Layout").First(p => p.Value == layout).Key + ".xml");
+
+        Dictionary<string, int> Ids() => Foreground == null ? new Dictionary<string, int>() : Resources(Foreground, "Id");
 
         void Input(Action action)
         {

@@ -264,10 +264,12 @@ namespace Android.Views
     {
         static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
         readonly Activity activity;
+        readonly Dictionary<string, int> ids;
 
         internal LayoutInflater(Activity activity)
         {
             this.activity = activity;
+            ids = Device.Resources(activity, "Id");
         }
 
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
@@ -285,7 +287,6 @@ namespace Android.Views
         {
             string Attr(string name) => (string)e.Attribute(android + name);
             int Dim(string v) => v == "match_parent" || v == "fill_parent" ? -1 : v == "wrap_content" ? -2 : int.Parse(v.Substring(0, v.Length - 2));
-            var ids = Device.Resources(activity, "Id");
             int id = Attr("id") is string idName ? ids[idName.Substring(idName.IndexOf('/') + 1)] : -1;
             int width = Dim(Attr("layout_width"));
             int height = Dim(Attr("layout_height"));
