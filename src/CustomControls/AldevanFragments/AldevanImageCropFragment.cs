@@ -83,7 +83,8 @@ namespace CustomControls.AldevanFragments
             RightShade_V = view.FindViewById(Resource.Id.NICF_RightShade_V);
             RightDrag_V = view.FindViewById(Resource.Id.NICF_RightDrag_V);
 
-            // The container goes first: its handles must exist when the image view's size applies a bitmap set before layout.
+            // The container goes first: its handles must exist when the image view's size applies
+            // a bitmap that was set before layout.
             CropContainer_RL.ViewTreeObserver.AddOnGlobalLayoutListener(new OnGlobalLayoutListener(CropContainer_RL, CropContainer_RL.ViewTreeObserver, Layout_SizeReady));
             Display_IV.ViewTreeObserver.AddOnGlobalLayoutListener(new OnGlobalLayoutListener(Display_IV, Display_IV.ViewTreeObserver, Layout_SizeReady));
         }
