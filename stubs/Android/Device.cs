@@ -89,6 +89,7 @@ namespace Android.StandIn
             }
         }
 
+        /// <summary>A tap on an EditText focuses it, as typing does.</summary>
         public void Tap(object view) => Send(view, (x, y) => new[] { new MotionEvent(MotionEventActions.Down, (x, y)), new MotionEvent(MotionEventActions.Up, (x, y)) }, true);
 
         /// <summary>Down at the view's middle, moves in ten steps, up.</summary>
@@ -115,16 +116,7 @@ namespace Android.StandIn
             var field = (EditText)Touchable(view);
             Input(() =>
             {
-                if (focused != field)
-                {
-                    var old = focused;
-                    focused = field;
-                    if (old != null && activities.Contains((Activity)old.Context))
-                    {
-                        old.Focus(false);
-                    }
-                    field.Focus(true);
-                }
+                Focus(field);
                 foreach (char key in text)
                 {
                     field.Type(key);
@@ -138,10 +130,14 @@ namespace Android.StandIn
             Input(() => bar.Progress = value);
         }
 
-        /// <summary>Answers the open image picker with the file at path.</summary>
+        /// <summary>Answers the open image picker with the file at path; a missing file is refused and the picker stays open.</summary>
         public void Pick(string path)
         {
             var (caller, code) = picker ?? throw new InvalidOperationException("No image picker is open");
+            if (!File.Exists(path))
+            {
+                throw new FileNotFoundException("No file at " + path + ": the image picker is still open");
+            }
             picker = null;
             Input(() => Return(caller, code, Result.Ok, new Intent { Data = Android.Net.Uri.FromFile(new Java.IO.File(path)) }));
         }
@@ -314,6 +310,21 @@ namespace Android.StandIn
             RunUntilIdle();
         }
 
+        /// <summary>Focuses the field; the one focused before loses focus.</summary>
+        void Focus(EditText field)
+        {
+            if (focused != field)
+            {
+                var old = focused;
+                focused = field;
+                if (old != null && activities.Contains((Activity)old.Context))
+                {
+                    old.Focus(false);
+                }
+                field.Focus(true);
+            }
+        }
+
         void Start(Type type, Intent intent, Activity caller, int requestCode)
         {
             var activity = (Activity)Activator.CreateInstance(type);
@@ -372,6 +383,10 @@ namespace Android.StandIn
                 for (var v = view; v != null; v = v.Parent)
                 {
                     path.Insert(0, v);
+                }
+                if (tap && view is EditText field)
+                {
+                    Focus(field);
                 }
                 var receiver = path.OfType<ViewGroup>().FirstOrDefault(g => g.OnInterceptTouchEvent(events[0])) ?? view;
                 bool handled = events.Aggregate(true, (all, e) => receiver.Touch(e) & all);

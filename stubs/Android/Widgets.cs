@@ -164,7 +164,8 @@ namespace Android.Widget
             this.bitmap = bitmap;
         }
 
-        internal override string Describe() => bitmap == null ? null : bitmap.Width + "x" + bitmap.Height;
+        /// <summary>The bitmap's size, then the view's size on the screen.</summary>
+        internal override string Describe() => bitmap == null ? null : bitmap.Width + "x" + bitmap.Height + " shown " + Width + "x" + Height;
 
         internal override int Content(bool horizontal) => base.Content(horizontal) + (bitmap == null ? 0 : horizontal ? bitmap.Width : bitmap.Height);
     }

@@ -74,7 +74,7 @@ namespace VelnoTor.Tests
         public static string Workspace(Device device, string folder, string file) => Path.Combine(device.Folder, "data", "VelnoTor", "cache", folder, file);
 
         /// <summary>The bitmap size that the screen shows on a view, as "WxH", or "" for none.</summary>
-        public static string Shown(Device device, string id) => Regex.Match(device.Screen(), "^" + id + " \\w+ ?(.*)$", RegexOptions.Multiline).Groups[1].Value.Trim();
+        public static string Shown(Device device, string id) => Regex.Match(device.Screen(), "^" + id + " \\w+ ?(\\S*)", RegexOptions.Multiline).Groups[1].Value.Trim();
 
         public static string Text(Device device, string name) => ((Android.Widget.TextView)device.Find(name)).Text;
     }
