@@ -171,7 +171,7 @@ namespace Android.StandIn
 
         public IEnumerable<View> Views() => Dialog?.Views() ?? Foreground?.Content?.Tree() ?? Enumerable.Empty<View>();
 
-        /// <summary>The foreground screen, a line a visible view, then the top dialog.</summary>
+        /// <summary>The foreground screen, a line a visible view (with its scroll position, when not 0, 0), then the top dialog.</summary>
         public string Screen()
         {
             var text = new StringBuilder();
@@ -180,7 +180,8 @@ namespace Android.StandIn
             {
                 foreach (var view in views.Where(v => v.Shown))
                 {
-                    text.AppendLine(string.Join(" ", new[] { ids.FirstOrDefault(p => p.Value == view.Id).Key, view.GetType().Name, view.Describe(), view.Enabled ? null : "disabled" }.Where(s => s != null)));
+                    text.AppendLine(string.Join(" ", new[] { ids.FirstOrDefault(p => p.Value == view.Id).Key, view.GetType().Name, view.Describe(),
+                        view.ScrollX == 0 && view.ScrollY == 0 ? null : "scrolled " + view.ScrollX + ", " + view.ScrollY, view.Enabled ? null : "disabled" }.Where(s => s != null)));
                 }
             }
             Lines(Foreground?.Content?.Tree() ?? Enumerable.Empty<View>());

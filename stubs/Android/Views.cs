@@ -139,8 +139,8 @@ namespace Android.Views
             yield return this;
         }
 
-        /// <summary>What the screen shows of the view as text: its scroll position, when not 0, 0.</summary>
-        internal virtual string Describe() => scrollX == 0 && scrollY == 0 ? null : "scrolled " + scrollX + ", " + scrollY;
+        /// <summary>What the screen shows of the view as text.</summary>
+        internal virtual string Describe() => null;
 
         internal virtual void PerformClick()
         {
