@@ -248,15 +248,24 @@ namespace ImageCrop
                                     {
                                         if (overrideYesNo)
                                         {
-                                            AldevanBitmap.SaveBitmapToFile(saveFile, CropBitmap);
-                                            Toast.MakeText(this, "File saved: " + saveFile.AbsolutePath, ToastLength.Long).Show();
+                                            if (AldevanBitmap.SaveBitmapToFile(saveFile, CropBitmap))
+                                            {
+                                                Toast.MakeText(this, "File saved: " + saveFile.AbsolutePath, ToastLength.Long).Show();
+                                            }
+                                            else
+                                            {
+                                                Toast.MakeText(this, "Could not save file!", ToastLength.Long).Show();
+                                            }
                                         }
                                     });
                                 }
+                                else if (AldevanBitmap.SaveBitmapToFile(saveFile, CropBitmap))
+                                {
+                                    Toast.MakeText(this, "File saved: " + saveFile.AbsolutePath, ToastLength.Long).Show();
+                                }
                                 else
                                 {
-                                    AldevanBitmap.SaveBitmapToFile(saveFile, CropBitmap);
-                                    Toast.MakeText(this, "File saved: " + saveFile.AbsolutePath, ToastLength.Long).Show();
+                                    Toast.MakeText(this, "Could not save file!", ToastLength.Long).Show();
                                 }
                             }
                         }, null);
@@ -333,9 +342,17 @@ namespace ImageCrop
                     var t = new Task(() =>
                     {
                         RecycleCurrentBitmap();
+                        RecycleCropBitmap();
 
                         File bitmapFile = AldevanFile.GetFileFromIntent(this, data);
                         CurrentBitmap = BitmapFactory.DecodeFile(bitmapFile.AbsolutePath);
+
+                        // A file that does not decode leaves the workspace as it was, and the
+                        // reload below shows it again.
+                        if (CurrentBitmap == null)
+                        {
+                            return;
+                        }
 
                         // The crop starts as a mutable copy of the original, so the two never
                         // share one buffer and each can be recycled on its own.

@@ -222,7 +222,7 @@ namespace Android.App
             Device.Current.ShowDialog(this);
         }
 
-        public void Hide()
+        public void Dismiss()
         {
             Device.Current.HideDialog(this);
         }
@@ -267,7 +267,7 @@ namespace Android.App
                 button.Click += (s, e) =>
                 {
                     handler?.Invoke(dialog, new DialogClickEventArgs());
-                    dialog.Hide();
+                    dialog.Dismiss();
                 };
                 dialog.Buttons.Add(button);
                 return this;

@@ -368,6 +368,12 @@ namespace Android.Views
         public float GetX() => Pointers[0].X;
 
         public float GetY() => Pointers[0].Y;
+
+        /// <summary>On the screen. The stand-in places no view, and a gesture's points stay where the view was
+        /// when it began, so they are the same as GetX and GetY.</summary>
+        public float RawX => Pointers[0].X;
+
+        public float RawY => Pointers[0].Y;
     }
 
     public class ScaleGestureDetector : Java.Lang.Object

@@ -23,6 +23,14 @@ namespace VelnoTor.Tests
             Bitmap jpeg = BitmapFactory.DecodeFile(jpg.AbsolutePath);
             Assert.Equal((Phone.ImageWidth, Phone.ImageHeight), (jpeg.Width, jpeg.Height));
             Assert.Equal(SKEncodedImageFormat.Jpeg, SKCodec.Create(jpg.AbsolutePath).EncodedFormat);
+
+            var upper = new Java.IO.File(Path.Combine(folder, "OUT.PNG"));
+            Assert.True(AldevanBitmap.SaveBitmapToFile(upper, bitmap));
+            Assert.Equal(SKEncodedImageFormat.Png, SKCodec.Create(upper.AbsolutePath)?.EncodedFormat);
+            string text = Path.Combine(folder, "out.txt");
+            File.WriteAllText(text, "kept");
+            Assert.False(AldevanBitmap.SaveBitmapToFile(new Java.IO.File(text), bitmap));
+            Assert.Equal("kept", File.ReadAllText(text));
         }
     }
 }

@@ -93,6 +93,11 @@ namespace VelnoTor.Tests
             device.Type("Height (600)", "20");
             device.Tap("Ok");
             Assert.Equal((10, 20, ScaleMode.FitToSize), (chosen[1].Width, chosen[1].Height, chosen[1].Mode.Value));
+
+            Show(a => AldevanBitmap.ShowImageScaleDialog(a, null, (s, o) => chosen.Add(o)), device);
+            device.Type("Width (1000)", "99999999999");
+            device.Tap("Ok");
+            Assert.Equal((0, 0), (chosen[2].Width, chosen[2].Height));
         }
 
         [Fact]
@@ -108,6 +113,7 @@ namespace VelnoTor.Tests
             device.Type(letterOrDigit, "a_b<c> d9");
             Assert.Equal("abc d", notAllowed.Text);
             Assert.Equal("abcd9", letterOrDigit.Text);
+            Assert.Equal("", new AldevanInterface.InputFilterNotAllowedChars("_<>").FilterFormatted(new Java.Lang.String("a_b"), 0, 3, null, 0, 0)?.ToString());
         }
     }
 }

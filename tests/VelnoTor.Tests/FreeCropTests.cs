@@ -40,7 +40,7 @@ namespace VelnoTor.Tests
         public void Handles_StopAtTheImageEdge_CrossedOnesCanNotCrop()
         {
             var device = Phone.Start();
-            device.Tap("ImageCrop_CropSimple_IB");
+            Phone.Inline(() => device.Tap("ImageCrop_CropSimple_IB"));
             device.Drag("NICF_TopDrag_V", 0, -300);
             device.Drag("NICF_BottomDrag_V", 0, 300);
             device.Drag("NICF_LeftDrag_V", -300, 0);
@@ -57,6 +57,11 @@ namespace VelnoTor.Tests
             device.Back();
             Assert.IsType<MainActivity>(device.Foreground);
             Assert.Equal("400x300", Phone.Shown(device, "ImageCrop_Display_IV"));
+
+            device.Launch(typeof(AldevanImageCropActivity));
+            device.Drag("NICF_TopDrag_V", 0, 100);
+            device.Tap("NICF_Crop_IV");
+            Assert.Equal(2, device.Toasts.Count(t => t == "The width and height of the cropped section must be valid"));
         }
     }
 }

@@ -30,6 +30,13 @@ namespace VelnoTor.Tests
             Assert.Equal(ViewStates.Gone, device.Find("ImageCrop_Loading_PB").Visibility);
             Assert.Equal(ScreenOrientation.Unspecified, device.Foreground.RequestedOrientation);
 
+            string notes = Path.Combine(device.Folder, "notes.txt");
+            File.WriteAllText(notes, "not an image");
+            device.Tap("ImageCrop_OpenImage_IB");
+            device.Pick(notes);
+            Assert.Equal("400x300", Phone.Shown(device, "ImageCrop_Display_IV"));
+            Assert.True(device.Find("ImageCrop_CropSimple_IB").Enabled);
+
             device.Back();
             Assert.Null(device.Foreground);
             var next = new Device(device.Folder);

@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using Android.Graphics;
 using Android.StandIn;
 using SkiaSharp;
@@ -77,5 +80,19 @@ namespace VelnoTor.Tests
         public static string Shown(Device device, string id) => Regex.Match(device.Screen(), "^" + id + " \\w+ ?(\\S*)", RegexOptions.Multiline).Groups[1].Value.Trim();
 
         public static string Text(Device device, string name) => ((Android.Widget.TextView)device.Find(name)).Text;
+
+        /// <summary>Runs the input with every task the app starts run where it is started, so each load ends before its
+        /// await, as when a decode beats the first layout.</summary>
+        public static void Inline(System.Action input) =>
+            Task.Factory.StartNew(input, CancellationToken.None, TaskCreationOptions.None, new InlineScheduler()).Wait();
+
+        class InlineScheduler : TaskScheduler
+        {
+            protected override void QueueTask(Task task) => TryExecuteTask(task);
+
+            protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) => TryExecuteTask(task);
+
+            protected override IEnumerable<Task> GetScheduledTasks() => Enumerable.Empty<Task>();
+        }
     }
 }

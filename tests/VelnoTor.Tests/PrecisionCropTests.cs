@@ -94,6 +94,11 @@ namespace VelnoTor.Tests
             device.Tap("NICPF_Crop_B");
             Assert.Equal("The width and height of the cropped section must be valid", device.Toasts[^1]);
             Assert.IsType<AldevanImageCropPrecisionActivity>(device.Foreground);
+
+            device.Launch(typeof(AldevanImageCropPrecisionActivity));
+            device.Pinch("NIZF_Container_RL", 2);
+            device.Tap("NICPF_Crop_B");
+            Assert.Equal(2, device.Toasts.Count);
         }
     }
 }

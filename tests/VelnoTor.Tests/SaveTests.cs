@@ -49,6 +49,11 @@ namespace VelnoTor.Tests
             device.Tap("Yes");
             Phone.AssertRegion(SKBitmap.Decode(file), 0, 0, 400, 300);
             Assert.Equal(2, device.Toasts.Count);
+
+            Directory.CreateDirectory(Path.Combine(device.Folder, "sdcard", "Image Crop", "mycrop2.png", "photos"));
+            SaveAs(device, "mycrop2");
+            device.Tap("Yes");
+            Assert.Equal("Could not save file!", device.Toasts.Last());
         }
 
         [Fact]

@@ -172,7 +172,7 @@ namespace CustomControls.AldevanDialogs
             prompt.SetView(container);
 
             // Handlers are attached after Create because the click closures need the dialog
-            // instance to hide it.
+            // instance to dismiss it.
             Android.App.AlertDialog dialog = prompt.Create();
             for (int i = 0; i < TextsComponent.Length; i++)
             {
@@ -181,7 +181,7 @@ namespace CustomControls.AldevanDialogs
                 var handler = optionHandlers[i];
                 textButton.Click += (s, a) =>
                 {
-                    dialog.Hide();
+                    dialog.Dismiss();
                     // The handler receives the clicked Button as sender and null as the argument.
                     handler.Hander?.Invoke(s, null);
                 };
@@ -216,7 +216,7 @@ namespace CustomControls.AldevanDialogs
 
             okayButton.Click += (o, a) =>
             {
-                dialog.Hide();
+                dialog.Dismiss();
             };
 
             dialog.Show();

@@ -230,6 +230,14 @@ namespace CustomControls.AldevanFragments
         /// </summary>
         public void GetDimension()
         {
+            // Before a bitmap is set and measured there is nothing to turn into pixels, so the
+            // rectangle is empty and a crop is refused.
+            if (MinSize == null)
+            {
+                CropRect = new Android.Graphics.Rect(0, 0, 0, 0);
+                return;
+            }
+
             int ShadeLeftSize = AldevanLayout.GetLayoutParamsSize(LeftShade_V).Value.Width - (LeftDrag_V.Width + MinSize.Width);
             int ShadeTopSize = AldevanLayout.GetLayoutParamsSize(TopShade_V).Value.Height - (TopDrag_V.Height + MinSize.Height);
             int ShadeRightSize = AldevanLayout.GetLayoutParamsSize(RightShade_V).Value.Width - (RightDrag_V.Width + MinSize.Width);
@@ -348,9 +356,10 @@ namespace CustomControls.AldevanFragments
 
                         // Uses movement since the last event, not since touch down. Shade_V's
                         // measured size already includes earlier moves, so adding the total travel
-                        // would count it twice.
-                        TouchDeltaX = e.GetX() - LastTouchX;
-                        TouchDeltaY = e.GetY() - LastTouchY;
+                        // would count it twice. Screen coordinates are used, since the handle
+                        // itself moves with the shade.
+                        TouchDeltaX = e.RawX - LastTouchX;
+                        TouchDeltaY = e.RawY - LastTouchY;
 
                         Android.Util.Log.Info("Drag Touch Listener", TouchDeltaY.ToString());
 
@@ -391,8 +400,8 @@ namespace CustomControls.AldevanFragments
 
                 // Set after every event, including Down, so the first Move measures its delta from
                 // the touch-down point.
-                LastTouchX = e.GetX();
-                LastTouchY = e.GetY();
+                LastTouchX = e.RawX;
+                LastTouchY = e.RawY;
 
                 return true;
             }

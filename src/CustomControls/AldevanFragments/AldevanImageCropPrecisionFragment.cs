@@ -350,10 +350,15 @@ namespace CustomControls.AldevanFragments
         /// <summary>
         /// Example: a 1000x800 bitmap with left 100, top 50, right 200 and bottom 0 gives the
         /// rectangle (100,50)-(800,800), which is 700x750. If the margins add up past the size, the
-        /// width or height is zero or less.
+        /// width or height is zero or less, as it is with no bitmap.
         /// </summary>
         private Android.Graphics.Rect GetCroppedRect()
         {
+            if (CurrentBitmap == null)
+            {
+                return new Android.Graphics.Rect(0, 0, 0, 0);
+            }
+
             Android.Graphics.Rect Rect = new Android.Graphics.Rect(CropLeft, CropTop, CurrentBitmap.Width - CropRight, CurrentBitmap.Height - CropBottom);
 
             return Rect;

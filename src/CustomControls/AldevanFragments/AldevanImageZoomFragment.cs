@@ -85,6 +85,9 @@ namespace CustomControls.AldevanFragments
             }
             public bool OnScaleBegin(ScaleGestureDetector detector)
             {
+                // With no bitmap there is nothing to scale, so the gesture is declined.
+                if (Owner.CurrentBitmap == null) return false;
+
                 Owner.ScalingActive = true;
                 Owner.ScaleFocus = new PointF(detector.FocusX, detector.FocusY);
 

@@ -229,10 +229,10 @@ namespace CustomControls.AldevanLib
             ok.Click += (object o, EventArgs a) =>
             {
                 ImageScaleOptions opt = new ImageScaleOptions();
-                // The text is parsed without checking, so an empty box fails here; an input of 0
-                // is passed through as it is.
-                opt.Width = int.Parse(width_ET.Text);
-                opt.Height = int.Parse(height_ET.Text);
+                // A box that does not parse, such as an empty one or a number too long, gives 0; an
+                // input of 0 is passed through as it is.
+                int.TryParse(width_ET.Text, out opt.Width);
+                int.TryParse(height_ET.Text, out opt.Height);
                 opt.Mode = fitToSize_rb.Checked ? ImageScaleOptions.ScaleMode.FitToSize : ImageScaleOptions.ScaleMode.PlaceInCanvas;
 
                 // Only the first checked box is taken; with none checked, Postion stays null.
@@ -246,8 +246,7 @@ namespace CustomControls.AldevanLib
                     }
                 }
 
-                // Hide is used, not Dismiss, so the dialog stays alive after Ok.
-                dialog.Hide();
+                dialog.Dismiss();
                 if (handler != null)
                 {
                     handler(dialog, opt);
@@ -256,16 +255,20 @@ namespace CustomControls.AldevanLib
         }
 
         /// <summary>
-        /// Replaces the file with the bitmap encoded at quality 100, chosen by extension: .png or
-        /// .jpg/.jpeg. Returns true after any successful stream creation and false after a logged
-        /// exception.
+        /// Replaces the file with the bitmap encoded at quality 100, chosen by extension in any case:
+        /// .png or .jpg/.jpeg. Returns whether the bitmap was encoded; any other extension returns
+        /// false and leaves the file as it was.
         /// </summary>
         public static bool SaveBitmapToFile(Java.IO.File file, Bitmap bitmap)
         {
             Stream stream = null;
             try
             {
-                string extension = AldevanFile.GetFileExtension(file.AbsolutePath);
+                string extension = AldevanFile.GetFileExtension(file.AbsolutePath).ToLowerInvariant();
+                if (extension != ".png" && extension != ".jpg" && extension != ".jpeg")
+                {
+                    return false;
+                }
 
                 if (file.Exists())
                 {
@@ -275,17 +278,14 @@ namespace CustomControls.AldevanLib
                 }
 
                 stream = new FileStream(file.AbsolutePath, FileMode.CreateNew);
-                // The comparison is case-sensitive, and any other extension leaves an empty file
-                // yet still returns true.
                 if (extension == ".png")
                 {
-                    bitmap.Compress(Bitmap.CompressFormat.Png, 100, stream);
+                    return bitmap.Compress(Bitmap.CompressFormat.Png, 100, stream);
                 }
                 else if (extension == ".jpg" || extension == ".jpeg")
                 {
-                    bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
+                    return bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
                 }
-                return true;
             }
             catch (Exception e)
             {

@@ -24,15 +24,14 @@ namespace CustomControls.AldevanLib
             }
 
             /// <summary>
-            /// Blocks input only when the whole inserted text is a substring of Unallowed, so a
-            /// single forbidden character is dropped but a paste mixing allowed and forbidden
-            /// characters gets through.
+            /// Blocks the whole insertion when any inserted character is in Unallowed, so a paste
+            /// mixing allowed and forbidden characters is dropped too.
             /// </summary>
             public ICharSequence FilterFormatted(ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
             {
-                // The source + "" concatenation turns the Java char sequence into a .NET string
-                // for the Contains check.
-                if (source != null && Unallowed.Contains(source + ""))
+                // The source + "" concatenation turns the Java char sequence into a .NET string, of
+                // which only the inserted range from start to end is checked.
+                if (source != null && (source + "").Substring(start, end - start).Any(c => Unallowed.Contains(c)))
                 {
                     // An empty result removes the insertion; returning null keeps the source text
                     // unchanged.
