@@ -282,7 +282,7 @@ namespace CustomControls.AldevanLib
                 {
                     return bitmap.Compress(Bitmap.CompressFormat.Png, 100, stream);
                 }
-                else if (extension == ".jpg" || extension == ".jpeg")
+                else
                 {
                     return bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
                 }
