@@ -17,7 +17,6 @@ using CustomControls.AldevanActivity;
 using VelnoTor;
 
 using Java.IO;
-using AL = Android.App.ActivityAttribute;
 
 namespace ImageCrop
 {
@@ -25,12 +24,12 @@ namespace ImageCrop
     /// Main screen: picks an image, hands it to one of the two crop screens, and saves the crop
     /// result. Working copies live in a temp folder so they survive between sessions.
     /// </summary>
-    [AL(Label = "Image Crop", MainLauncher = true)]
+    [Activity(Label = "Image Crop", MainLauncher = true)]
     public class MainActivity : Activity
     {
         /// <summary>
         /// Request codes for the two crop screens; OnActivityResult branches on them, so they must
-        /// stay distinct from each other and from the code 3 used for the image picker result.
+        /// stay distinct from each other and from the image picker's PICK_IMAGE_REQUEST.
         /// </summary>
         private const int IMAGE_CROP_RESULT = 200;
         private const int IMAGE_PRECISIONCROP_RESULT = 201;
@@ -174,7 +173,7 @@ namespace ImageCrop
                     string bitmapPath = AldevanImageCropPrecisionActivity.SaveOriginalBitmapInLocalStorageAndGetName(this, CurrentBitmap);
                     
                     Intent i = new Intent(this, typeof(AldevanImageCropPrecisionActivity));
-                    i.PutExtra("AldevanImageCropPrecisionActivity_INTENT_BITMAP_KEY", bitmapPath);
+                    i.PutExtra(AldevanImageCropPrecisionActivity.INTENT_BITMAP_KEY, bitmapPath);
                     StartActivityForResult(i, IMAGE_PRECISIONCROP_RESULT);
                     
                     RecycleCropBitmap();
@@ -206,7 +205,7 @@ namespace ImageCrop
                     string bitmapPath = AldevanImageCropActivity.SaveOriginalBitmapInLocalStorageAndGetName(this, CurrentBitmap);
                     
                     Intent i = new Intent(this, typeof(AldevanImageCropActivity));
-                    i.PutExtra("AldevanImageCropActivity_INTENT_BITMAP_KEY", bitmapPath);
+                    i.PutExtra(AldevanImageCropActivity.INTENT_BITMAP_KEY, bitmapPath);
                     StartActivityForResult(i, IMAGE_CROP_RESULT);
                     
                     RecycleCropBitmap();
@@ -324,16 +323,16 @@ namespace ImageCrop
         }
 
         /// <summary>
-        /// Handles three results: code 3 is a picked image, the other two are crop screens. Any
-        /// result clears the display, and the final ReloadImages call reloads from the workspace
-        /// only the bitmaps that are still null.
+        /// Handles three results: PICK_IMAGE_REQUEST is a picked image, the other two are crop
+        /// screens. Any result clears the display, and the final ReloadImages call reloads from the
+        /// workspace only the bitmaps that are still null.
         /// </summary>
         protected async override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
             Display_IV.SetImageBitmap(null);
 
-            if (requestCode == 3)
+            if (requestCode == AldevanFile.PICK_IMAGE_REQUEST)
             {
                 if (resultCode == Result.Ok)
                 {
@@ -375,7 +374,7 @@ namespace ImageCrop
 
                     // The crop screen returns the path in the same extra key it was given; without
                     // it nothing is loaded.
-                    string bitmapPath = data.GetStringExtra("AldevanImageCropActivity_INTENT_BITMAP_KEY");
+                    string bitmapPath = data.GetStringExtra(AldevanImageCropActivity.INTENT_BITMAP_KEY);
                     if (bitmapPath != null)
                     {
                         var t = new Task(() =>
@@ -398,7 +397,7 @@ namespace ImageCrop
                 {
                     ActivityLoading(true);
 
-                    string bitmapPath = data.GetStringExtra("AldevanImageCropPrecisionActivity_INTENT_BITMAP_KEY");
+                    string bitmapPath = data.GetStringExtra(AldevanImageCropPrecisionActivity.INTENT_BITMAP_KEY);
                     if (bitmapPath != null)
                     {
                         var t = new Task(() =>

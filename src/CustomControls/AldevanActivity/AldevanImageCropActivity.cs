@@ -18,7 +18,7 @@ namespace CustomControls.AldevanActivity
         /// The extra only needs to be present; the picture itself is always read from the fixed
         /// original.png in the workspace folder.
         /// </summary>
-        public const string INTENT_BITMAP_KEY = nameof(AldevanImageCropActivity) + "_" + "INTENT_BITMAP_KEY";
+        public const string INTENT_BITMAP_KEY = nameof(AldevanImageCropActivity) + "_INTENT_BITMAP_KEY";
         AldevanFragments.AldevanImageCropFragment Crop_NICF = null;
         ProgressBar Loading_PB;
 

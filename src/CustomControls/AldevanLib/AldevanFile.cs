@@ -14,7 +14,7 @@ namespace CustomControls.AldevanLib
         /// The request code of the image picker; MainActivity.OnActivityResult reads the picked image
         /// under it.
         /// </summary>
-        private const int PICK_IMAGE_REQUEST = 3;
+        public const int PICK_IMAGE_REQUEST = 3;
 
         private const string PICKED_FOLDER = "AldevanFile_WKSP";
         private const string PICKED_FILE = "picked_image";
