@@ -24,7 +24,7 @@ namespace CustomControls.AldevanDialogs
             text_ET.Hint = "Enter text here!";
             text_ET.SetMaxLines(1);
             text_ET.InputType = InputTypes.ClassText;
-            text_ET.LayoutParameters = new ViewGroup.LayoutParams(-1, -1);
+            text_ET.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 
             prompt.SetPositiveButton("Done", new EventHandler<DialogClickEventArgs>((o, a) =>
             {
@@ -84,7 +84,7 @@ namespace CustomControls.AldevanDialogs
             text_ET.Hint = "Enter text here!";
             text_ET.SetMaxLines(1);
             text_ET.InputType = InputTypes.ClassText;
-            text_ET.LayoutParameters = new ViewGroup.LayoutParams(-1, -1);
+            text_ET.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             // Only letters and digits can be typed, so separators cannot go into the name.
             text_ET.SetFilters(new Android.Text.IInputFilter[] { new InputFilterOnlyLetterOrDigit() });
 
@@ -92,7 +92,7 @@ namespace CustomControls.AldevanDialogs
             ArrayAdapter<string> extAdapter = new ArrayAdapter<string>(activity, Android.Resource.Layout.SimpleSpinnerItem, extensions);
             extAdapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
             extensions_SP.Adapter = extAdapter;
-            extensions_SP.LayoutParameters = new LinearLayout.LayoutParams(-2, -2);
+            extensions_SP.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             (extensions_SP.LayoutParameters as LinearLayout.LayoutParams).Gravity = GravityFlags.Right;
 
             LinearLayout container = new LinearLayout(activity);
@@ -161,7 +161,7 @@ namespace CustomControls.AldevanDialogs
                 text_BN.SetBackgroundColor(Color.Transparent);
                 text_BN.SetTextColor(Color.Orange);
                 text_BN.Text = t.Text;
-                text_BN.LayoutParameters = new ViewGroup.LayoutParams(-1, -1);
+                text_BN.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
                 text_BN.SetFilters(new Android.Text.IInputFilter[] { new InputFilterOnlyLetterOrDigit() });
                 options_container.AddView(text_BN);
                 TextsComponent[index++] = text_BN;
@@ -211,7 +211,7 @@ namespace CustomControls.AldevanDialogs
 
             Android.App.AlertDialog dialog = prompt.Create();
 
-            okayButton.LayoutParameters = new LinearLayout.LayoutParams(-2, -2);
+            okayButton.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             (okayButton.LayoutParameters as LinearLayout.LayoutParams).Gravity = GravityFlags.Right;
 
             okayButton.Click += (o, a) =>

@@ -210,7 +210,7 @@ namespace CustomControls.AldevanFragments
                 (ScaleFactor * CurrentBitmap.Width < ScrollViewSize.Width
                 || ScaleFactor * CurrentBitmap.Height < ScrollViewSize.Height))
             {
-                FrameLayout.LayoutParams verticalSV_LP = new FrameLayout.LayoutParams(-1, -1);
+                FrameLayout.LayoutParams verticalSV_LP = new FrameLayout.LayoutParams(AldevanLayout.MatchParent, AldevanLayout.MatchParent);
                 FrameLayout.LayoutParams imageIV_LP = new FrameLayout.LayoutParams((int)(ScaleFactor * CurrentBitmap.Width), (int)(ScaleFactor * CurrentBitmap.Height));
 
                 verticalSV_LP.Gravity = GravityFlags.Left;
@@ -236,7 +236,7 @@ namespace CustomControls.AldevanFragments
             }
             else
             {
-                FrameLayout.LayoutParams verticalSV_LP = new FrameLayout.LayoutParams(-1, -1);
+                FrameLayout.LayoutParams verticalSV_LP = new FrameLayout.LayoutParams(AldevanLayout.MatchParent, AldevanLayout.MatchParent);
                 Vertical_SV.LayoutParameters = verticalSV_LP;
 
                 var lp = new FrameLayout.LayoutParams((int)(ScaleFactor * CurrentBitmap.Width), (int)(ScaleFactor * CurrentBitmap.Height));
