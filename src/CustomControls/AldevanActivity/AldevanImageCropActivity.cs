@@ -102,8 +102,7 @@ namespace CustomControls.AldevanActivity
             var fileLocation = new Java.IO.File(tempFolder, "original.png");
             if (fileLocation.Exists())
             {
-                var bmap = BitmapFactory.DecodeFile(fileLocation.AbsolutePath);
-                return bmap;
+                return BitmapFactory.DecodeFile(fileLocation.AbsolutePath);
             }
             return null;
         }
@@ -122,8 +121,7 @@ namespace CustomControls.AldevanActivity
             var fileLocation = new Java.IO.File(tempFolder, "cropped.png");
             if (fileLocation.Exists())
             {
-                var bmap = BitmapFactory.DecodeFile(fileLocation.AbsolutePath);
-                return bmap;
+                return BitmapFactory.DecodeFile(fileLocation.AbsolutePath);
             }
             return null;
         }

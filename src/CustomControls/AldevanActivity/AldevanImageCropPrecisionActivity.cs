@@ -108,8 +108,8 @@ namespace CustomControls.AldevanActivity
         {
             // Both save methods overwrite a fixed file name, so each call replaces the previous
             // original or cropped image in the workspace.
-            global::Java.IO.File temp = AldevanFile.GetTempFolder(activity, WORKSPACE_FOLDER);
-            global::Java.IO.File myFile = new global::Java.IO.File(temp, "original.png");
+            Java.IO.File temp = AldevanFile.GetTempFolder(activity, WORKSPACE_FOLDER);
+            Java.IO.File myFile = new Java.IO.File(temp, "original.png");
 
             AldevanBitmap.SaveBitmapToFile(myFile, bitmap);
 
@@ -122,15 +122,14 @@ namespace CustomControls.AldevanActivity
         /// <returns>null if not exist</returns>
         public static Bitmap GetOriginalBitmapInLocalStorage(Activity activity)
         {
-            global::Java.IO.File temp = AldevanFile.GetTempFolder(activity, WORKSPACE_FOLDER);
-            global::Java.IO.File myFile = new global::Java.IO.File(temp, "original.png");
+            Java.IO.File temp = AldevanFile.GetTempFolder(activity, WORKSPACE_FOLDER);
+            Java.IO.File myFile = new Java.IO.File(temp, "original.png");
 
             if (myFile.Exists())
             {
                 // DecodeFile returns null when the file exists but cannot be decoded, so callers
                 // get null in that case too.
-                Bitmap bitmap = BitmapFactory.DecodeFile(myFile.AbsolutePath);
-                return bitmap;
+                return BitmapFactory.DecodeFile(myFile.AbsolutePath);
             }
             return null;
         }
@@ -141,8 +140,8 @@ namespace CustomControls.AldevanActivity
         /// <returns>le chemin du file absolu</returns>
         public static string SaveCroppedBitmapInLocalStorageAndGetName(Activity activity, Bitmap bitmap)
         {
-            global::Java.IO.File temp = AldevanFile.GetTempFolder(activity, WORKSPACE_FOLDER);
-            global::Java.IO.File myFile = new global::Java.IO.File(temp, "precision_cropped.png");
+            Java.IO.File temp = AldevanFile.GetTempFolder(activity, WORKSPACE_FOLDER);
+            Java.IO.File myFile = new Java.IO.File(temp, "precision_cropped.png");
 
             AldevanBitmap.SaveBitmapToFile(myFile, bitmap);
 
@@ -155,13 +154,12 @@ namespace CustomControls.AldevanActivity
         /// <returns>null if not exist</returns>
         public static Bitmap GetCroppedBitmapInLocalStorage(Activity activity)
         {
-            global::Java.IO.File temp = AldevanFile.GetTempFolder(activity, WORKSPACE_FOLDER);
-            global::Java.IO.File myFile = new global::Java.IO.File(temp, "precision_cropped.png");
+            Java.IO.File temp = AldevanFile.GetTempFolder(activity, WORKSPACE_FOLDER);
+            Java.IO.File myFile = new Java.IO.File(temp, "precision_cropped.png");
 
             if (myFile.Exists())
             {
-                Bitmap bitmap = BitmapFactory.DecodeFile(myFile.AbsolutePath);
-                return bitmap;
+                return BitmapFactory.DecodeFile(myFile.AbsolutePath);
             }
             return null;
         }

@@ -188,8 +188,8 @@ namespace CustomControls.AldevanFragments
         {
             if (DisplayImageViewSize != null && CurrentBitmap != null)
             {
-                float WidthScale = (float)CurrentBitmap.Width / (float)DisplayImageViewSize.Width;
-                float HeightScale = (float)CurrentBitmap.Height / (float)DisplayImageViewSize.Height;
+                float WidthScale = (float)CurrentBitmap.Width / DisplayImageViewSize.Width;
+                float HeightScale = (float)CurrentBitmap.Height / DisplayImageViewSize.Height;
 
                 float USEScale = 0f;
 
@@ -205,8 +205,8 @@ namespace CustomControls.AldevanFragments
                     USEScale = WidthScale;
                 }
 
-                int NewImageHeight = (int)((float)CurrentBitmap.Height / USEScale);
-                int NewImageWidth = (int)((float)CurrentBitmap.Width / USEScale);
+                int NewImageHeight = (int)(CurrentBitmap.Height / USEScale);
+                int NewImageWidth = (int)(CurrentBitmap.Width / USEScale);
 
                 int SideMinWidth = (DisplayImageViewSize.Width - NewImageWidth) / 2;
                 int VertMinHeight = (DisplayImageViewSize.Height - NewImageHeight) / 2;
@@ -245,10 +245,10 @@ namespace CustomControls.AldevanFragments
 
             // Scales by the drawn image size, not the view size. Example: with a 1000-wide drawn
             // image and a 4000-wide bitmap, a 100 px shade becomes 400 bitmap pixels.
-            int ShadeLeftPixelCount = (int)((float)ShadeLeftSize / (float)ImageDrawnSize.Width * CurrentBitmap.Width);
-            int ShadeTopPixelCount = (int)((float)ShadeTopSize / (float)ImageDrawnSize.Height * CurrentBitmap.Height);
-            int ShadeRightPixelCount = (int)((float)ShadeRightSize / (float)ImageDrawnSize.Width * CurrentBitmap.Width);
-            int ShadeBottomPixelCount = (int)((float)ShadeBottomSize / (float)ImageDrawnSize.Height * CurrentBitmap.Height);
+            int ShadeLeftPixelCount = (int)((float)ShadeLeftSize / ImageDrawnSize.Width * CurrentBitmap.Width);
+            int ShadeTopPixelCount = (int)((float)ShadeTopSize / ImageDrawnSize.Height * CurrentBitmap.Height);
+            int ShadeRightPixelCount = (int)((float)ShadeRightSize / ImageDrawnSize.Width * CurrentBitmap.Width);
+            int ShadeBottomPixelCount = (int)((float)ShadeBottomSize / ImageDrawnSize.Height * CurrentBitmap.Height);
 
             // Opposite shades can overlap the image once scaled, which leaves a width or height of
             // zero or less. Callers check for this before cropping.

@@ -86,8 +86,6 @@ namespace CustomControls.AldevanFragments
 
             Status_TV = view.FindViewById<TextView>(Resource.Id.NICPF_Status_TV);
 
-            Android.Widget.FrameLayout ZoomIV_FL = view.FindViewById<Android.Widget.FrameLayout>(Resource.Id.NICPF_ZoomIV_FL);
-
             // Looks for an existing zoom fragment by tag so a new one is not added twice.
             ZoomIV_NIZF = ChildFragmentManager.FindFragmentByTag(TAG_AldevanImageZoomFragment) as AldevanImageZoomFragment;
 
@@ -359,9 +357,7 @@ namespace CustomControls.AldevanFragments
                 return new Android.Graphics.Rect(0, 0, 0, 0);
             }
 
-            Android.Graphics.Rect Rect = new Android.Graphics.Rect(CropLeft, CropTop, CurrentBitmap.Width - CropRight, CurrentBitmap.Height - CropBottom);
-
-            return Rect;
+            return new Android.Graphics.Rect(CropLeft, CropTop, CurrentBitmap.Width - CropRight, CurrentBitmap.Height - CropBottom);
         }
         #endregion
 

@@ -120,10 +120,8 @@ namespace CustomControls.AldevanFragments
                         if (inset_width < 0) inset_width = 0;
                     }
 
-                    float x = 0;
-                    float y = 0;
-                    x = (Owner.Horizontal_SV.ScrollX - inset_width + Owner.ScaleFocus.X) / Owner.ScaleFactor;
-                    y = (Owner.Vertical_SV.ScrollY - inset_height + Owner.ScaleFocus.Y) / Owner.ScaleFactor;
+                    float x = (Owner.Horizontal_SV.ScrollX - inset_width + Owner.ScaleFocus.X) / Owner.ScaleFactor;
+                    float y = (Owner.Vertical_SV.ScrollY - inset_height + Owner.ScaleFocus.Y) / Owner.ScaleFactor;
 
                     // A focus in the margin would fall outside the bitmap, so it is clamped to the
                     // bitmap bounds.
@@ -236,11 +234,9 @@ namespace CustomControls.AldevanFragments
             }
             else
             {
-                FrameLayout.LayoutParams verticalSV_LP = new FrameLayout.LayoutParams(AldevanLayout.MatchParent, AldevanLayout.MatchParent);
-                Vertical_SV.LayoutParameters = verticalSV_LP;
+                Vertical_SV.LayoutParameters = new FrameLayout.LayoutParams(AldevanLayout.MatchParent, AldevanLayout.MatchParent);
 
-                var lp = new FrameLayout.LayoutParams((int)(ScaleFactor * CurrentBitmap.Width), (int)(ScaleFactor * CurrentBitmap.Height));
-                Image_IV.LayoutParameters = lp;
+                Image_IV.LayoutParameters = new FrameLayout.LayoutParams((int)(ScaleFactor * CurrentBitmap.Width), (int)(ScaleFactor * CurrentBitmap.Height));
                 ScaleMode_SM = ScaleMode.NormalMode;
                 CenterMode_SM = CenterMode.None;
             }
@@ -319,7 +315,7 @@ namespace CustomControls.AldevanFragments
             OnGlobalLayoutListener listener = sender as OnGlobalLayoutListener;
             // Only the container's listener is handled; its registration is then removed so the
             // fit happens only once.
-            if ((listener.OwnerView).Equals(Container_RL))
+            if (listener.OwnerView.Equals(Container_RL))
             {
                 Vertical_SV.ViewTreeObserver.RemoveOnGlobalLayoutListener(listener);
 
@@ -376,9 +372,8 @@ namespace CustomControls.AldevanFragments
                 if (ScrollViewSize.Width != 0 && ScrollViewSize.Height != 0)
                 {
                     //fit as much as possible
-                    float imageScale = Math.Min((float)ScrollViewSize.Width / (float)CurrentBitmap.Width,
-                        (float)ScrollViewSize.Height / (float)CurrentBitmap.Height);
-                    ScaleFactor = imageScale;
+                    ScaleFactor = Math.Min((float)ScrollViewSize.Width / CurrentBitmap.Width,
+                        (float)ScrollViewSize.Height / CurrentBitmap.Height);
                     ChangeImageViewSize();
                 }
 
