@@ -30,7 +30,7 @@ namespace CustomControls.AldevanActivity
             SetContentView(Resource.Layout.aldevan_image_crop_activity);
 
             Crop_NICF = FragmentManager.FindFragmentById<AldevanFragments.AldevanImageCropFragment>(Resource.Id.NICA_Crop_NICF);
-            Crop_NICF.CropDone += Crop_NICPF_CropDone;
+            Crop_NICF.CropDone += Crop_NICF_CropDone;
 
             Loading_PB = FindViewById<ProgressBar>(Resource.Id.NICA_Loading_PB);
 
@@ -130,7 +130,7 @@ namespace CustomControls.AldevanActivity
         /// Saves off the UI thread and returns the cropped file path under the same key; the result
         /// is set before Finish.
         /// </summary>
-        private async void Crop_NICPF_CropDone(object sender, Bitmap e)
+        private async void Crop_NICF_CropDone(object sender, Bitmap e)
         {
             ActivityLoading(true);
             Intent myIntent = new Intent();
